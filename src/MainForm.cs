@@ -536,7 +536,7 @@ namespace Bedrock
                         news.SetItems(items);
                         // An empty source label means the news came live from the web. Only
                         // fallback sources are named.
-                        lblNewsSource.Text = src == NewsSource.Web ? "" : (src == NewsSource.Cache ? "guardadas de la última vez" : "incluidas en el launcher");
+                        lblNewsSource.Text = src == NewsSource.Online ? "" : (src == NewsSource.Cache ? "guardadas de la última vez" : "incluidas en el launcher");
                     });
                 }
                 catch { }
@@ -548,7 +548,7 @@ namespace Bedrock
             MessageBox.Show(this, msg, "Neon Launcher", MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
 
-        private static void OpenUrl(string url)
+        internal static void OpenUrl(string url)
         {
             Uri u;
             // Only absolute http and https URLs are opened. Anything else, such as file paths or
