@@ -11,18 +11,7 @@ namespace Bedrock
         {
             using (var f = new Form())
             {
-                f.AutoScaleDimensions = new SizeF(96, 96);
-                f.AutoScaleMode = AutoScaleMode.Dpi;
-                f.Text = "Necesitás el GTA San Andreas";
-                f.ClientSize = new Size(480, 290);
-                f.FormBorderStyle = FormBorderStyle.FixedDialog;
-                f.MaximizeBox = false;
-                f.MinimizeBox = false;
-                f.ShowInTaskbar = false;
-                f.StartPosition = FormStartPosition.CenterParent;
-                f.BackColor = Theme.Night;
-                f.ForeColor = Theme.Fg;
-                f.Font = new Font("Segoe UI", 9.75f);
+                Theme.Dialog(f, "Necesitás el GTA San Andreas", new Size(480, 290));
                 f.KeyPreview = true;
                 f.KeyDown += delegate(object s, KeyEventArgs e) { if (e.KeyCode == Keys.Escape) { f.Close(); } };
 

@@ -25,18 +25,7 @@ namespace Bedrock
             this.dryRun = dryRun;
             SuspendLayout();
 
-            AutoScaleDimensions = new SizeF(96, 96);
-            AutoScaleMode = AutoScaleMode.Dpi;
-            Text = "SA-MP" + (dryRun ? " (modo prueba)" : "");
-            ClientSize = new Size(520, 480);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
-            BackColor = Theme.Night;
-            ForeColor = Theme.Fg;
-            Font = new Font("Segoe UI", 9.75f);
+            Theme.Dialog(this, "SA-MP" + (dryRun ? " (modo prueba)" : ""), new Size(520, 480));
 
             int y = 18;
             Controls.Add(new Label { Text = "INSTALAR SA-MP", AutoSize = true, Location = new Point(20, y), ForeColor = Theme.Cream, Font = Theme.Display(18) });
