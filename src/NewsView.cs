@@ -8,6 +8,10 @@ namespace Bedrock
     // Lista de novedades: versión, tipo y fecha, título, texto y "leer más" si hay link.
     public class NewsView : Panel
     {
+        private static readonly Font HeadFont = new Font("Segoe UI", 8f);
+        private static readonly Font TitleFont = new Font("Segoe UI", 10.5f, FontStyle.Bold);
+        private static readonly Font BodyFont = new Font("Segoe UI", 9f);
+
         public event Action<NewsItem> ItemClicked;
 
         public NewsView()
@@ -23,18 +27,17 @@ namespace Bedrock
             AutoScrollPosition = Point.Empty;
             int w = ClientSize.Width - SystemInformation.VerticalScrollBarWidth - 20;
             int y = 8;
-            foreach (NewsItem it in items)
+            foreach (NewsItem item in items)
             {
-                NewsItem item = it;
-                string head = (it.version ?? "") + "  ·  " + (it.type ?? "").ToUpperInvariant() + "  ·  " + (it.date ?? "");
-                y = AddLabel(head, new Font("Segoe UI", 8f), Theme.PinkSoft, item, y, w);
-                y = AddLabel(it.title, new Font("Segoe UI", 10.5f, FontStyle.Bold), Theme.Fg, item, y, w);
+                string head = (item.version ?? "") + "  ·  " + (item.type ?? "").ToUpperInvariant() + "  ·  " + (item.date ?? "");
+                y = AddLabel(head, HeadFont, Theme.PinkSoft, item, y, w);
+                y = AddLabel(item.title, TitleFont, Theme.Fg, item, y, w);
                 // \n corta la línea y una línea en blanco arma un párrafo nuevo.
-                if (!string.IsNullOrEmpty(it.body))
+                if (!string.IsNullOrEmpty(item.body))
                 {
-                    y = AddLabel(it.body.Replace("\r", ""), new Font("Segoe UI", 9f), Theme.Muted, item, y, w);
+                    y = AddLabel(item.body.Replace("\r", ""), BodyFont, Theme.Muted, item, y, w);
                 }
-                if (!string.IsNullOrEmpty(it.url))
+                if (!string.IsNullOrEmpty(item.url))
                 {
                     var more = new LinkLabel { Text = "leer más", AutoSize = true, Location = new Point(10, y), LinkColor = Theme.PinkSoft, ActiveLinkColor = Theme.Cream, VisitedLinkColor = Theme.PinkSoft };
                     more.LinkClicked += delegate { Raise(item); };
