@@ -48,7 +48,7 @@ namespace Bedrock
                     si.PingMs = (int)sw.ElapsedMilliseconds;
 
                     // respuesta: "SAMP" + IP(4) + puerto(2) + 'i' + password(1) + players(2) + max(2) + len(4) + nombre
-                    if (r.Length < 16 || r[10] != (byte)'i') return si;
+                    if (r.Length < 16 || r[10] != 'i') return si;
                     int p = 11 + 1; // saltarse 'i' y el byte de contraseña
                     si.Players = BitConverter.ToUInt16(r, p); p += 2;
                     si.MaxPlayers = BitConverter.ToUInt16(r, p); p += 2;
