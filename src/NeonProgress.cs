@@ -46,7 +46,7 @@ namespace Bedrock
                 RectangleF fill = new RectangleF(outer.X + pad, outer.Y + pad, fillW, outer.Height - pad * 2);
                 float fr = fill.Height / 2f;
                 using (GraphicsPath path = Theme.Round(fill, fr))
-                using (LinearGradientBrush b = new LinearGradientBrush(new RectangleF(outer.X, outer.Y, outer.Width, outer.Height), Theme.Pink, Theme.Violet, 0f))
+                using (LinearGradientBrush b = new LinearGradientBrush(outer, Theme.Pink, Theme.Violet, 0f))
                 {
                     g.FillPath(b, path);
                 }
